@@ -55,7 +55,7 @@ public class JobTests
         Run("loadLvls PlayLevel 0");
         Assert.Equal("Level 1: the shopping trip", Comp<Text>("DescriptionText").text);
         Assert.Equal("Level image 1", Comp<Image>("LevelImages_").sprite.name);
-        Assert.True(Obj("LetsGobuttons").activeSelf);
+        Assert.True(Obj("LetsGobuttons").activeInHierarchy);
         Assert.True(Comp<Button>("LetsGobuttons").interactable);
         Assert.Equal(0, PlayerPrefs.GetInt("Level"));
         // A locked level keeps Let's Go off until it is unlocked.
@@ -72,7 +72,7 @@ public class JobTests
     public void ScenesChangeBehindTheLoadingBar()
     {
         Run("loadLvls PlayLevel 0\nloadLvls LetsGoButton\nwait 0.02");
-        Assert.True(Obj("loadingScreen").activeSelf);
+        Assert.True(Obj("loadingScreen").activeInHierarchy);
         Assert.Equal(0.333f, Comp<Slider>("slider").value, 2);
         Assert.Equal("33%", Comp<Text>("progressText").text);
         Run("wait 0.1\nGamePlay Pause\nGamePlay NextLevel");
@@ -95,14 +95,14 @@ public class JobTests
         Assert.Equal("250", Comp<Text>("CashTxt").text);
         Assert.Equal("Milk, Bread", Comp<Text>("List").text);
         Near(new Vector3(-20, 0, 0), Obj("Player").transform.position);
-        Assert.True(Obj("Level1Start").activeSelf);
-        Assert.False(Obj("DiscriptionPanel").activeSelf);
+        Assert.True(Obj("Level1Start").activeInHierarchy);
+        Assert.False(Obj("DiscriptionPanel").activeInHierarchy);
         PlayerPrefs.SetInt("Level", 2);
         Run("GamePlay RePlay\nwait 0.1");
-        Assert.True(Obj("Level3Start").activeSelf);
+        Assert.True(Obj("Level3Start").activeInHierarchy);
         PlayerPrefs.SetInt("Level", 1);
         Run("GamePlay RePlay\nwait 0.1");
-        Assert.True(Obj("DiscriptionPanel").activeSelf);
+        Assert.True(Obj("DiscriptionPanel").activeInHierarchy);
     }
 
     [Fact]
@@ -122,25 +122,25 @@ public class JobTests
     public void TheCarIsEnteredAtItsDoorAndLeft()
     {
         Run(InGame + "walk CarDoorOpenObject\nwait 0.1");
-        Assert.True(Obj("CarDoorButton").activeSelf);
+        Assert.True(Obj("CarDoorButton").activeInHierarchy);
         Run("GamePlay CarDrive");
-        Assert.True(Obj("EnteringCar").activeSelf);
+        Assert.True(Obj("EnteringCar").activeInHierarchy);
         Assert.Equal("PlayerCar", Comp<MapCanvasController>("MiniMap").playerTransform.name);
         Assert.False(Comp<MapMarker>("PlayerCar").isActive || Comp<Rigidbody>("PlayerCar").isKinematic);
-        Assert.False(Obj("CarDoorButton").activeSelf);
+        Assert.False(Obj("CarDoorButton").activeInHierarchy);
         Run("on CartLeaveButton\nGamePlay CarLeave");
         Near(new Vector3(-40, 0, 6), Obj("Player").transform.position);
-        Assert.True(Obj("CarOut").activeSelf);
+        Assert.True(Obj("CarOut").activeInHierarchy);
         Assert.Equal("Player", Comp<MapCanvasController>("MiniMap").playerTransform.name);
         Assert.True(Comp<Rigidbody>("PlayerCar").isKinematic && Comp<MapMarker>("PlayerCar").isActive);
-        Assert.False(Obj("CartLeaveButton").activeSelf);
+        Assert.False(Obj("CartLeaveButton").activeInHierarchy);
     }
 
     [Fact]
     public void TheCartIsTakenAtTheCartAndLeft()
     {
         Run(InGame + "walk CART\nwait 0.1");
-        Assert.True(Obj("CartPickButton").activeSelf);
+        Assert.True(Obj("CartPickButton").activeInHierarchy);
         Comp<CartMove>("CART").enabled = false;
         Run("CartMove Move 1\nGamePlay CartPickup");
         Assert.True(Comp<CartMove>("CART").enabled);
@@ -148,13 +148,13 @@ public class JobTests
         Assert.Equal("CART", Comp<MapCanvasController>("MiniMap").playerTransform.name);
         Assert.False(Comp<Rigidbody>("CART").isKinematic);
         Near(Obj("CameraMount").transform.position, Obj("CartCam").transform.position);
-        Assert.False(Obj("CartPickButton").activeSelf);
-        Assert.True(Obj("Stop 1").activeSelf && Obj("Marker 1").activeSelf);
+        Assert.False(Obj("CartPickButton").activeInHierarchy);
+        Assert.True(Obj("Stop 1").activeInHierarchy && Obj("Marker 1").activeInHierarchy);
         Run("walk CarDoorOpenObject\nGamePlay CartLeave");
         Near(new Vector3(3, 0, 0), Obj("Player").transform.position);
         Assert.Equal("Player", Comp<MapCanvasController>("MiniMap").playerTransform.name);
         Assert.True(Comp<MapMarker>("CART").isActive && Comp<Rigidbody>("CART").isKinematic);
-        Assert.False(Obj("Stop 1").activeSelf || Obj("Marker 1").activeSelf);
+        Assert.False(Obj("Stop 1").activeInHierarchy || Obj("Marker 1").activeInHierarchy);
     }
 
     [Fact]
@@ -165,7 +165,7 @@ public class JobTests
         Assert.Null(Comp<MapCanvasController>("MiniMap").playerTransform);
         Run("walk CART\nwait 0.1\nGamePlay CarDrive");
         Assert.True(Comp<Rigidbody>("PlayerCar").isKinematic);
-        Assert.False(Obj("EnteringCar").activeSelf);
+        Assert.False(Obj("EnteringCar").activeInHierarchy);
     }
 
     [Fact]
@@ -183,8 +183,8 @@ public class JobTests
     {
         Run(InCart + "CartMove Move 1\nwait 0.3");
         Assert.False(Comp<MeshRenderer>("Stop 1").enabled || Comp<CartMove>("CART").enabled);
-        Assert.False(Obj("CartControls").activeSelf || Obj("CartLeaveButton").activeSelf);
-        Assert.True(Obj("ShelfHint").activeSelf && ClickableObjects.instance.camera_move_enabled);
+        Assert.False(Obj("CartControls").activeInHierarchy || Obj("CartLeaveButton").activeInHierarchy);
+        Assert.True(Obj("ShelfHint").activeInHierarchy && ClickableObjects.instance.camera_move_enabled);
         // The used-up trigger does not fire again, so the shelf camera stops after one second.
         Run("wait 1");
         Assert.False(ClickableObjects.instance.camera_move_enabled);
@@ -192,17 +192,17 @@ public class JobTests
         Run("tap");
         Assert.Equal(1, GamePlay.instance.HaveItems);
         Assert.EndsWith("sound: SoundFx\n", output.ToString());
-        Assert.True(Obj("Grabbed").transform.Find("Milk").gameObject.activeSelf);
+        Assert.True(Obj("Grabbed").transform.Find("Milk").gameObject.activeInHierarchy);
         Run("wait 2.5");
-        Assert.True(Obj("Held").transform.Find("Milk").gameObject.activeSelf);
-        Assert.True(Obj("CartControls").activeSelf && Comp<CartMove>("CART").enabled);
-        Assert.False(Obj("Milk").activeSelf || Comp<MapMarker>("Milk").isActive);
+        Assert.True(Obj("Held").transform.Find("Milk").gameObject.activeInHierarchy);
+        Assert.True(Obj("CartControls").activeInHierarchy && Comp<CartMove>("CART").enabled);
+        Assert.False(Obj("Milk").activeInHierarchy || Comp<MapMarker>("Milk").isActive);
         // The camera is on its way back to its start.
         Near(Obj("CameraMount").transform.position, Obj("CartCam").transform.position, 0.1f);
-        Assert.True(Obj("Stop 2").activeSelf && Obj("Marker 2").activeSelf);
+        Assert.True(Obj("Stop 2").activeInHierarchy && Obj("Marker 2").activeInHierarchy);
         Run(PickOne);
         Assert.Equal(2, GamePlay.instance.HaveItems);
-        Assert.True(Obj("PayCheck").activeSelf && Obj("payCashTip").activeSelf);
+        Assert.True(Obj("PayCheck").activeInHierarchy && Obj("payCashTip").activeInHierarchy);
     }
 
     [Fact]
@@ -210,7 +210,7 @@ public class JobTests
     {
         Run(InCart + "tap\nwait 2.5");
         Assert.Equal(0, GamePlay.instance.HaveItems);
-        Assert.True(Obj("Milk").activeSelf);
+        Assert.True(Obj("Milk").activeInHierarchy);
         Run(PickOne + PickOne);
         var waypoint = Obj("Waypoint 3").transform;
         Obj("CartCam").transform.SetPositionAndRotation(waypoint.position, waypoint.rotation);
@@ -222,15 +222,15 @@ public class JobTests
     public void TheCheckoutShowsTheBillThenThePayPanel()
     {
         Run(AtCheckout);
-        Assert.False(Obj("PayCheck").activeSelf || Obj("CartControls").activeSelf);
+        Assert.False(Obj("PayCheck").activeInHierarchy || Obj("CartControls").activeInHierarchy);
         Near(Obj("CheckoutPose").transform.position, Obj("CartCam").transform.position);
         Assert.True(Comp<Animator>("Casheir").bools["typing"]);
         Assert.Equal("Bill 1", Comp<Image>("Bill").sprite.name);
         Assert.Equal("300", Comp<Text>("TotalPrice").text);
-        Assert.True(Obj("LvlEndPlayer").activeSelf);
-        Assert.False(Obj("Basket").activeSelf || Obj("PayBillPanel").activeSelf);
+        Assert.True(Obj("LvlEndPlayer").activeInHierarchy);
+        Assert.False(Obj("Basket").activeInHierarchy || Obj("PayBillPanel").activeInHierarchy);
         Run("wait 2.1");
-        Assert.True(Obj("PayBillPanel").activeSelf && Comp<BoxCollider>("PayCheck").enabled);
+        Assert.True(Obj("PayBillPanel").activeInHierarchy && Comp<BoxCollider>("PayCheck").enabled);
     }
 
     [Fact]
@@ -250,7 +250,7 @@ public class JobTests
         // Too little cash pays nothing.
         PlayerPrefs.SetInt("Cash", 299);
         Run(InGame + "GamePlay BuyStuff");
-        Assert.True(Obj("NotEnoughCashpanel").activeSelf);
+        Assert.True(Obj("NotEnoughCashpanel").activeInHierarchy);
         Assert.Equal(299, PlayerPrefs.GetInt("Cash"));
         // Replaying a level below the highest unlocked one unlocks nothing.
         PlayerPrefs.SetInt("Cash", 5000);
@@ -260,7 +260,7 @@ public class JobTests
         // Level index 9 is the last, so Next is hidden.
         PlayerPrefs.SetInt("Level", 9);
         Run("GamePlay RePlay\nwait 0.1\non NextButton\nGamePlay BuyStuff");
-        Assert.False(Obj("NextButton").activeSelf);
+        Assert.False(Obj("NextButton").activeInHierarchy);
     }
 
     [Fact]
@@ -269,11 +269,11 @@ public class JobTests
         Run(AtCheckout + "wait 2.1\nGamePlay BuyStuff\nGamePlay NotEnoughCashOkButton");
         Near(new Vector3(0, 0, 100), Obj("CART").transform.position);
         Near(new Vector3(3, 0, 0), Obj("Player").transform.position);
-        Assert.False(Obj("LvlEndPlayer").activeSelf || Obj("PayCheck").activeSelf || Obj("CartCam").activeSelf);
+        Assert.False(Obj("LvlEndPlayer").activeInHierarchy || Obj("PayCheck").activeInHierarchy || Obj("CartCam").activeInHierarchy);
         Run("wait 5.1");
-        Assert.True(Obj("PayCheck").activeSelf);
+        Assert.True(Obj("PayCheck").activeInHierarchy);
         Run("CartMove oFFPayCheck");
-        Assert.False(Obj("PayCheck").activeSelf);
+        Assert.False(Obj("PayCheck").activeInHierarchy);
     }
 
     [Fact]
@@ -285,7 +285,7 @@ public class JobTests
         Assert.Equal("500", Comp<Text>("CashTxt").text);
         Assert.Equal(300, PlayerPrefs.GetInt("CashAtm"));
         Run("GamePlay WithDrawCash 301");
-        Assert.True(Obj("ATMNotEnoughCash").activeSelf);
+        Assert.True(Obj("ATMNotEnoughCash").activeInHierarchy);
         Assert.Equal(300, PlayerPrefs.GetInt("CashAtm"));
     }
 
@@ -293,7 +293,7 @@ public class JobTests
     public void ARewardedAdGivesFreeCashOnlyOnline()
     {
         Run(InGame + "offline\nGamePlay Free_Cash");
-        Assert.True(Obj("NotConToInternetPanel").activeSelf);
+        Assert.True(Obj("NotConToInternetPanel").activeInHierarchy);
         Assert.Equal(0, PlayerPrefs.GetInt("CashAtm"));
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Run("GamePlay Free_Cash");
@@ -306,14 +306,14 @@ public class JobTests
     public void PauseFreezesTheGameAndResumeRestoresIt()
     {
         Run(InGame + "CartMove Move 1\nGamePlay Pause\nwait 0.5");
-        Assert.True(Obj("PausePanel").activeSelf);
+        Assert.True(Obj("PausePanel").activeInHierarchy);
         Assert.EndsWith("ad: pause\n", output.ToString());
         Near(new Vector3(0, 0, 0), Obj("CART").transform.position);
         Run("on RccCanvs\nGamePlay Resume");
         Assert.Equal(1, Time.timeScale);
-        Assert.False(Obj("PausePanel").activeSelf || Obj("RccCanvs").activeSelf);
+        Assert.False(Obj("PausePanel").activeInHierarchy || Obj("RccCanvs").activeInHierarchy);
         Run("on RccCam\nGamePlay Resume");
-        Assert.True(Obj("RccCanvs").activeSelf);
+        Assert.True(Obj("RccCanvs").activeInHierarchy);
     }
 
     [Fact]
@@ -323,10 +323,10 @@ public class JobTests
         var list = Comp<Animator>("Groceriespanel").bools;
         var tips = Comp<Animator>("Tipspanel").bools;
         Assert.True(list["h"] && !list["back"] && tips["down"] && !tips["up"]);
-        Assert.False(Obj("GroceriesListButton_").activeSelf || Obj("UpButton_").activeSelf);
+        Assert.False(Obj("GroceriesListButton_").activeInHierarchy || Obj("UpButton_").activeInHierarchy);
         Run("GamePlay GroceriesBackListButton\nGamePlay DownButton");
         Assert.True(!list["h"] && list["back"] && !tips["down"] && tips["up"]);
-        Assert.False(Obj("GroceriesBackListButton_").activeSelf || Obj("DownButton_").activeSelf);
+        Assert.False(Obj("GroceriesBackListButton_").activeInHierarchy || Obj("DownButton_").activeInHierarchy);
     }
 
     [Fact]
