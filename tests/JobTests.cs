@@ -39,6 +39,11 @@ public class JobTests
         return Host.Find(name);
     }
 
+    static bool Shown(string name)
+    {
+        return Host.Find(name).activeInHierarchy;
+    }
+
     static T Comp<T>(string name)
     {
         return Host.Find(name).GetComponent<T>();
@@ -55,7 +60,7 @@ public class JobTests
         Run("loadLvls PlayLevel 0");
         Assert.Equal("Level 1: the shopping trip", Comp<Text>("DescriptionText").text);
         Assert.Equal("Level image 1", Comp<Image>("LevelImages_").sprite.name);
-        Assert.True(Obj("LetsGobuttons").activeInHierarchy);
+        Assert.True(Shown("LetsGobuttons"));
         Assert.True(Comp<Button>("LetsGobuttons").interactable);
         Assert.Equal(0, PlayerPrefs.GetInt("Level"));
         // A locked level keeps Let's Go off until it is unlocked.
@@ -72,7 +77,7 @@ public class JobTests
     public void ScenesChangeBehindTheLoadingBar()
     {
         Run("loadLvls PlayLevel 0\nloadLvls LetsGoButton\nwait 0.02");
-        Assert.True(Obj("loadingScreen").activeInHierarchy);
+        Assert.True(Shown("loadingScreen"));
         Assert.Equal(0.333f, Comp<Slider>("slider").value, 2);
         Assert.Equal("33%", Comp<Text>("progressText").text);
         Run("wait 0.1\nGamePlay Pause\nGamePlay NextLevel");
@@ -95,14 +100,14 @@ public class JobTests
         Assert.Equal("250", Comp<Text>("CashTxt").text);
         Assert.Equal("Milk, Bread", Comp<Text>("List").text);
         Near(new Vector3(-20, 0, 0), Obj("Player").transform.position);
-        Assert.True(Obj("Level1Start").activeInHierarchy);
-        Assert.False(Obj("DiscriptionPanel").activeInHierarchy);
+        Assert.True(Shown("Level1Start"));
+        Assert.False(Shown("DiscriptionPanel"));
         PlayerPrefs.SetInt("Level", 2);
         Run("GamePlay RePlay\nwait 0.1");
-        Assert.True(Obj("Level3Start").activeInHierarchy);
+        Assert.True(Shown("Level3Start"));
         PlayerPrefs.SetInt("Level", 1);
         Run("GamePlay RePlay\nwait 0.1");
-        Assert.True(Obj("DiscriptionPanel").activeInHierarchy);
+        Assert.True(Shown("DiscriptionPanel"));
     }
 
     [Fact]
@@ -122,25 +127,25 @@ public class JobTests
     public void TheCarIsEnteredAtItsDoorAndLeft()
     {
         Run(InGame + "walk CarDoorOpenObject\nwait 0.1");
-        Assert.True(Obj("CarDoorButton").activeInHierarchy);
+        Assert.True(Shown("CarDoorButton"));
         Run("GamePlay CarDrive");
-        Assert.True(Obj("EnteringCar").activeInHierarchy);
+        Assert.True(Shown("EnteringCar"));
         Assert.Equal("PlayerCar", Comp<MapCanvasController>("MiniMap").playerTransform.name);
         Assert.False(Comp<MapMarker>("PlayerCar").isActive || Comp<Rigidbody>("PlayerCar").isKinematic);
-        Assert.False(Obj("CarDoorButton").activeInHierarchy);
+        Assert.False(Shown("CarDoorButton"));
         Run("on CartLeaveButton\nGamePlay CarLeave");
         Near(new Vector3(-40, 0, 6), Obj("Player").transform.position);
-        Assert.True(Obj("CarOut").activeInHierarchy);
+        Assert.True(Shown("CarOut"));
         Assert.Equal("Player", Comp<MapCanvasController>("MiniMap").playerTransform.name);
         Assert.True(Comp<Rigidbody>("PlayerCar").isKinematic && Comp<MapMarker>("PlayerCar").isActive);
-        Assert.False(Obj("CartLeaveButton").activeInHierarchy);
+        Assert.False(Shown("CartLeaveButton"));
     }
 
     [Fact]
     public void TheCartIsTakenAtTheCartAndLeft()
     {
         Run(InGame + "walk CART\nwait 0.1");
-        Assert.True(Obj("CartPickButton").activeInHierarchy);
+        Assert.True(Shown("CartPickButton"));
         Comp<CartMove>("CART").enabled = false;
         Run("CartMove Move 1\nGamePlay CartPickup");
         Assert.True(Comp<CartMove>("CART").enabled);
@@ -148,13 +153,13 @@ public class JobTests
         Assert.Equal("CART", Comp<MapCanvasController>("MiniMap").playerTransform.name);
         Assert.False(Comp<Rigidbody>("CART").isKinematic);
         Near(Obj("CameraMount").transform.position, Obj("CartCam").transform.position);
-        Assert.False(Obj("CartPickButton").activeInHierarchy);
-        Assert.True(Obj("Stop 1").activeInHierarchy && Obj("Marker 1").activeInHierarchy);
+        Assert.False(Shown("CartPickButton"));
+        Assert.True(Shown("Stop 1") && Shown("Marker 1"));
         Run("walk CarDoorOpenObject\nGamePlay CartLeave");
         Near(new Vector3(3, 0, 0), Obj("Player").transform.position);
         Assert.Equal("Player", Comp<MapCanvasController>("MiniMap").playerTransform.name);
         Assert.True(Comp<MapMarker>("CART").isActive && Comp<Rigidbody>("CART").isKinematic);
-        Assert.False(Obj("Stop 1").activeInHierarchy || Obj("Marker 1").activeInHierarchy);
+        Assert.False(Shown("Stop 1") || Shown("Marker 1"));
     }
 
     [Fact]
@@ -165,7 +170,7 @@ public class JobTests
         Assert.Null(Comp<MapCanvasController>("MiniMap").playerTransform);
         Run("walk CART\nwait 0.1\nGamePlay CarDrive");
         Assert.True(Comp<Rigidbody>("PlayerCar").isKinematic);
-        Assert.False(Obj("EnteringCar").activeInHierarchy);
+        Assert.False(Shown("EnteringCar"));
     }
 
     [Fact]
@@ -183,8 +188,8 @@ public class JobTests
     {
         Run(InCart + "CartMove Move 1\nwait 0.3");
         Assert.False(Comp<MeshRenderer>("Stop 1").enabled || Comp<CartMove>("CART").enabled);
-        Assert.False(Obj("CartControls").activeInHierarchy || Obj("CartLeaveButton").activeInHierarchy);
-        Assert.True(Obj("ShelfHint").activeInHierarchy && ClickableObjects.instance.camera_move_enabled);
+        Assert.False(Shown("CartControls") || Shown("CartLeaveButton"));
+        Assert.True(Shown("ShelfHint") && ClickableObjects.instance.camera_move_enabled);
         // The used-up trigger does not fire again, so the shelf camera stops after one second.
         Run("wait 1");
         Assert.False(ClickableObjects.instance.camera_move_enabled);
@@ -195,14 +200,14 @@ public class JobTests
         Assert.True(Obj("Grabbed").transform.Find("Milk").gameObject.activeInHierarchy);
         Run("wait 2.5");
         Assert.True(Obj("Held").transform.Find("Milk").gameObject.activeInHierarchy);
-        Assert.True(Obj("CartControls").activeInHierarchy && Comp<CartMove>("CART").enabled);
-        Assert.False(Obj("Milk").activeInHierarchy || Comp<MapMarker>("Milk").isActive);
+        Assert.True(Shown("CartControls") && Comp<CartMove>("CART").enabled);
+        Assert.False(Shown("Milk") || Comp<MapMarker>("Milk").isActive);
         // The camera is on its way back to its start.
         Near(Obj("CameraMount").transform.position, Obj("CartCam").transform.position, 0.1f);
-        Assert.True(Obj("Stop 2").activeInHierarchy && Obj("Marker 2").activeInHierarchy);
+        Assert.True(Shown("Stop 2") && Shown("Marker 2"));
         Run(PickOne);
         Assert.Equal(2, GamePlay.instance.HaveItems);
-        Assert.True(Obj("PayCheck").activeInHierarchy && Obj("payCashTip").activeInHierarchy);
+        Assert.True(Shown("PayCheck") && Shown("payCashTip"));
     }
 
     [Fact]
@@ -210,7 +215,7 @@ public class JobTests
     {
         Run(InCart + "tap\nwait 2.5");
         Assert.Equal(0, GamePlay.instance.HaveItems);
-        Assert.True(Obj("Milk").activeInHierarchy);
+        Assert.True(Shown("Milk"));
         Run(PickOne + PickOne);
         var waypoint = Obj("Waypoint 3").transform;
         Obj("CartCam").transform.SetPositionAndRotation(waypoint.position, waypoint.rotation);
@@ -222,15 +227,15 @@ public class JobTests
     public void TheCheckoutShowsTheBillThenThePayPanel()
     {
         Run(AtCheckout);
-        Assert.False(Obj("PayCheck").activeInHierarchy || Obj("CartControls").activeInHierarchy);
+        Assert.False(Shown("PayCheck") || Shown("CartControls"));
         Near(Obj("CheckoutPose").transform.position, Obj("CartCam").transform.position);
         Assert.True(Comp<Animator>("Casheir").bools["typing"]);
         Assert.Equal("Bill 1", Comp<Image>("Bill").sprite.name);
         Assert.Equal("300", Comp<Text>("TotalPrice").text);
-        Assert.True(Obj("LvlEndPlayer").activeInHierarchy);
-        Assert.False(Obj("Basket").activeInHierarchy || Obj("PayBillPanel").activeInHierarchy);
+        Assert.True(Shown("LvlEndPlayer"));
+        Assert.False(Shown("Basket") || Shown("PayBillPanel"));
         Run("wait 2.1");
-        Assert.True(Obj("PayBillPanel").activeInHierarchy && Comp<BoxCollider>("PayCheck").enabled);
+        Assert.True(Shown("PayBillPanel") && Comp<BoxCollider>("PayCheck").enabled);
     }
 
     [Fact]
@@ -250,7 +255,7 @@ public class JobTests
         // Too little cash pays nothing.
         PlayerPrefs.SetInt("Cash", 299);
         Run(InGame + "GamePlay BuyStuff");
-        Assert.True(Obj("NotEnoughCashpanel").activeInHierarchy);
+        Assert.True(Shown("NotEnoughCashpanel"));
         Assert.Equal(299, PlayerPrefs.GetInt("Cash"));
         // Replaying a level below the highest unlocked one unlocks nothing.
         PlayerPrefs.SetInt("Cash", 5000);
@@ -260,7 +265,7 @@ public class JobTests
         // Level index 9 is the last, so Next is hidden.
         PlayerPrefs.SetInt("Level", 9);
         Run("GamePlay RePlay\nwait 0.1\non NextButton\nGamePlay BuyStuff");
-        Assert.False(Obj("NextButton").activeInHierarchy);
+        Assert.False(Shown("NextButton"));
     }
 
     [Fact]
@@ -269,11 +274,11 @@ public class JobTests
         Run(AtCheckout + "wait 2.1\nGamePlay BuyStuff\nGamePlay NotEnoughCashOkButton");
         Near(new Vector3(0, 0, 100), Obj("CART").transform.position);
         Near(new Vector3(3, 0, 0), Obj("Player").transform.position);
-        Assert.False(Obj("LvlEndPlayer").activeInHierarchy || Obj("PayCheck").activeInHierarchy || Obj("CartCam").activeInHierarchy);
+        Assert.False(Shown("LvlEndPlayer") || Shown("PayCheck") || Shown("CartCam"));
         Run("wait 5.1");
-        Assert.True(Obj("PayCheck").activeInHierarchy);
+        Assert.True(Shown("PayCheck"));
         Run("CartMove oFFPayCheck");
-        Assert.False(Obj("PayCheck").activeInHierarchy);
+        Assert.False(Shown("PayCheck"));
     }
 
     [Fact]
@@ -285,7 +290,7 @@ public class JobTests
         Assert.Equal("500", Comp<Text>("CashTxt").text);
         Assert.Equal(300, PlayerPrefs.GetInt("CashAtm"));
         Run("GamePlay WithDrawCash 301");
-        Assert.True(Obj("ATMNotEnoughCash").activeInHierarchy);
+        Assert.True(Shown("ATMNotEnoughCash"));
         Assert.Equal(300, PlayerPrefs.GetInt("CashAtm"));
     }
 
@@ -293,7 +298,7 @@ public class JobTests
     public void ARewardedAdGivesFreeCashOnlyOnline()
     {
         Run(InGame + "offline\nGamePlay Free_Cash");
-        Assert.True(Obj("NotConToInternetPanel").activeInHierarchy);
+        Assert.True(Shown("NotConToInternetPanel"));
         Assert.Equal(0, PlayerPrefs.GetInt("CashAtm"));
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Run("GamePlay Free_Cash");
@@ -306,14 +311,14 @@ public class JobTests
     public void PauseFreezesTheGameAndResumeRestoresIt()
     {
         Run(InGame + "CartMove Move 1\nGamePlay Pause\nwait 0.5");
-        Assert.True(Obj("PausePanel").activeInHierarchy);
+        Assert.True(Shown("PausePanel"));
         Assert.EndsWith("ad: pause\n", output.ToString());
         Near(new Vector3(0, 0, 0), Obj("CART").transform.position);
         Run("on RccCanvs\nGamePlay Resume");
         Assert.Equal(1, Time.timeScale);
-        Assert.False(Obj("PausePanel").activeInHierarchy || Obj("RccCanvs").activeInHierarchy);
+        Assert.False(Shown("PausePanel") || Shown("RccCanvs"));
         Run("on RccCam\nGamePlay Resume");
-        Assert.True(Obj("RccCanvs").activeInHierarchy);
+        Assert.True(Shown("RccCanvs"));
     }
 
     [Fact]
@@ -323,10 +328,10 @@ public class JobTests
         var list = Comp<Animator>("Groceriespanel").bools;
         var tips = Comp<Animator>("Tipspanel").bools;
         Assert.True(list["h"] && !list["back"] && tips["down"] && !tips["up"]);
-        Assert.False(Obj("GroceriesListButton_").activeInHierarchy || Obj("UpButton_").activeInHierarchy);
+        Assert.False(Shown("GroceriesListButton_") || Shown("UpButton_"));
         Run("GamePlay GroceriesBackListButton\nGamePlay DownButton");
         Assert.True(!list["h"] && list["back"] && !tips["down"] && tips["up"]);
-        Assert.False(Obj("GroceriesBackListButton_").activeInHierarchy || Obj("DownButton_").activeInHierarchy);
+        Assert.False(Shown("GroceriesBackListButton_") || Shown("DownButton_"));
     }
 
     [Fact]
