@@ -519,8 +519,9 @@ namespace UnityEngine
                 b.started = true;
                 Send(b, "Start");
             }
-            foreach (var b in Live().Where(b => b.enabled && b.started))
+            foreach (var b in Live().Where(b => b.started))
             {
+                // Checked at its turn, since an earlier Update may disable or hide it.
                 if (b.enabled && b.gameObject.activeInHierarchy)
                 {
                     Send(b, "Update");
