@@ -32,8 +32,11 @@ public class ClickableObjects : MonoBehaviour {
         {
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 
-            if (Physics.Raycast(ray, out hit, rayLength, layermask)) 
+            // A missed tap must not clear hit, which the delayed callbacks below still read.
+            RaycastHit tapHit;
+            if (Physics.Raycast(ray, out tapHit, rayLength, layermask)) 
             {
+                hit = tapHit;
                 // Stops the shelf move and starts the move back to the initial position.
                 camera_move_enabled = false;
                 Camera_Back = true;

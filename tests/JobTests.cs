@@ -198,7 +198,8 @@ public class JobTests
         Assert.Equal(1, GamePlay.instance.HaveItems);
         Assert.EndsWith("sound: SoundFx\n", output.ToString());
         Assert.True(Obj("Grabbed").transform.Find("Milk").gameObject.activeInHierarchy);
-        Run("wait 2.5");
+        // A tap that misses while the item goes into the cart leaves the pick to finish.
+        Run("tap 5 5\nwait 2.5");
         Assert.True(Obj("Held").transform.Find("Milk").gameObject.activeInHierarchy);
         Assert.True(Shown("CartControls") && Comp<CartMove>("CART").enabled);
         Assert.False(Shown("Milk") || Comp<MapMarker>("Milk").isActive);
@@ -285,8 +286,10 @@ public class JobTests
     public void TheAtmMovesWholeAmountsOnly()
     {
         PlayerPrefs.SetInt("CashAtm", 800);
-        Run(InGame + "GamePlay ATMButton_\nGamePlay WithDrawCash 500");
+        Run(InGame + "GamePlay ATMButton_");
         Assert.Equal("800", Comp<Text>("ATMCash_").text);
+        Run("GamePlay WithDrawCash 500");
+        Assert.Equal("300", Comp<Text>("ATMCash_").text);
         Assert.Equal("500", Comp<Text>("CashTxt").text);
         Assert.Equal(300, PlayerPrefs.GetInt("CashAtm"));
         Run("GamePlay WithDrawCash 301");
