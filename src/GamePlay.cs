@@ -290,7 +290,7 @@ public class GamePlay : MonoBehaviour
         {
 
             PlayerPrefs.SetInt("CashAtm", PlayerPrefs.GetInt("CashAtm") - a);
-            ATMCash_.text = PlayerPrefs.GetInt("CashAtm").ToString();
+            ATMButton_();
 
             PlayerPrefs.SetInt("Cash", (PlayerPrefs.GetInt("Cash") + a));
             CashTxt.text = PlayerPrefs.GetInt("Cash").ToString();
