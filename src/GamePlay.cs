@@ -41,8 +41,8 @@ public class GamePlay : MonoBehaviour
     public int HaveItems;
     Transform target;
 
-    Animator ani;
-    Animator anii;
+    Animator groceriesAnimator;
+    Animator tipsAnimator;
     public string[] descriptions;
     public string[] Tips;
     public string[] ListItems;
@@ -126,8 +126,8 @@ public class GamePlay : MonoBehaviour
         SFX.playOnAwake = false;
         CashFX.playOnAwake = false;
         LevelCompelete.playOnAwake = false;
-        ani = Groceriespanel.GetComponent<Animator>();
-        anii = Tipspanel.GetComponent<Animator>();
+        groceriesAnimator = Groceriespanel.GetComponent<Animator>();
+        tipsAnimator = Tipspanel.GetComponent<Animator>();
 
         Bill = Bill.GetComponent<Image>();
 
@@ -384,31 +384,31 @@ public class GamePlay : MonoBehaviour
     }
     public void GroceriesListButton()
     {
-        ani.SetBool("h", true);
-        ani.SetBool("back", false);
+        groceriesAnimator.SetBool("h", true);
+        groceriesAnimator.SetBool("back", false);
         GroceriesListButton_.SetActive(false);
         GroceriesBackListButton_.SetActive(true);
     }
     public void GroceriesBackListButton()
     {
-        ani.SetBool("h", false);
-        ani.SetBool("back", true);
+        groceriesAnimator.SetBool("h", false);
+        groceriesAnimator.SetBool("back", true);
         GroceriesBackListButton_.SetActive(false);
         GroceriesListButton_.SetActive(true);
     }
 
     public void Upbutton()
     {
-        anii.SetBool("down", true);
-        anii.SetBool("up", false);
+        tipsAnimator.SetBool("down", true);
+        tipsAnimator.SetBool("up", false);
         UpButton_.SetActive(false);
         DownButton_.SetActive(true);
 
     }
     public void DownButton()
     {
-        anii.SetBool("down", false);
-        anii.SetBool("up", true);
+        tipsAnimator.SetBool("down", false);
+        tipsAnimator.SetBool("up", true);
         UpButton_.SetActive(true);
         DownButton_.SetActive(false);
     }
