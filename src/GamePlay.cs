@@ -282,17 +282,17 @@ public class GamePlay : MonoBehaviour
         ATMCash_.text = PlayerPrefs.GetInt("CashAtm").ToString();
 
     }
-    public void WithDrawCash(int a)
+    public void WithDrawCash(int amount)
     {
-        // Moves a from the ATM balance to pocket cash only if the whole amount is there; there is
+        // Moves the amount from the ATM balance to pocket cash only if all of it is there; there is
         // no partial withdrawal.
-        if (PlayerPrefs.GetInt("CashAtm") >= a)
+        if (PlayerPrefs.GetInt("CashAtm") >= amount)
         {
 
-            PlayerPrefs.SetInt("CashAtm", PlayerPrefs.GetInt("CashAtm") - a);
+            PlayerPrefs.SetInt("CashAtm", PlayerPrefs.GetInt("CashAtm") - amount);
             ATMButton_();
 
-            PlayerPrefs.SetInt("Cash", (PlayerPrefs.GetInt("Cash") + a));
+            PlayerPrefs.SetInt("Cash", (PlayerPrefs.GetInt("Cash") + amount));
             CashTxt.text = PlayerPrefs.GetInt("Cash").ToString();
         }
         else
@@ -461,9 +461,9 @@ public class GamePlay : MonoBehaviour
         SFX.PlayOneShot(SoundFx);
         SFX.loop = false;
     }
-    IEnumerator LoadAsyncronously(string a)
+    IEnumerator LoadAsyncronously(string sceneName)
     {
-        AsyncOperation operation = SceneManager.LoadSceneAsync(a);
+        AsyncOperation operation = SceneManager.LoadSceneAsync(sceneName);
         while (!operation.isDone)
         {
             // Unity reports loading progress up to 0.9 before activation, so it is scaled to show
@@ -475,9 +475,9 @@ public class GamePlay : MonoBehaviour
             yield return null;
         }
     }
-    public void Run_(bool a)
+    public void Run_(bool running)
     {
-        if (a)
+        if (running)
         {
             Player.GetComponent<Animator>().SetBool("run", true);
         }

@@ -105,9 +105,9 @@ public class loadLvls : MonoBehaviour
         loadingScreen.SetActive(true);
         StartCoroutine(LoadAsyncronously("Menu"));
     }
-    IEnumerator LoadAsyncronously(string a)
+    IEnumerator LoadAsyncronously(string sceneName)
     {
-        AsyncOperation operation = SceneManager.LoadSceneAsync(a);
+        AsyncOperation operation = SceneManager.LoadSceneAsync(sceneName);
         while (!operation.isDone)
         {
             // Same 0.9 scaling as GamePlay's loader: 0.45 shows as 50%.
