@@ -82,8 +82,7 @@ public class ClickableObjects : MonoBehaviour {
         GamePlay.instance.CartControls.SetActive(true);
         GamePlay.instance.CartLeaveButton.SetActive(true);
 
-        string i = hit.collider.name;
-        GamePlay.instance.cart.transform.GetChild(6).Find(i).gameObject.SetActive(true);
+        GamePlay.instance.cart.transform.GetChild(6).Find(hit.collider.name).gameObject.SetActive(true);
         
         GamePlay.instance.cart.transform.GetChild(5).Find(hitObjName).gameObject.SetActive(false);
 

@@ -470,8 +470,7 @@ public class GamePlay : MonoBehaviour
             // 0 to 100 percent.
             float progress = Mathf.Clamp01(operation.progress / 0.9f);
             slider.value = progress;
-            float temp = progress * 100f;
-            progressText.text = temp.ToString("00") + "%";
+            progressText.text = (progress * 100f).ToString("00") + "%";
             yield return null;
         }
     }

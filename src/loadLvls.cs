@@ -113,8 +113,7 @@ public class loadLvls : MonoBehaviour
             // Same 0.9 scaling as GamePlay's loader: 0.45 shows as 50%.
             float progress = Mathf.Clamp01(operation.progress / 0.9f);
             slider.value = progress;
-            float temp = progress * 100f;
-            progressText.text = temp.ToString("00") + "%";
+            progressText.text = (progress * 100f).ToString("00") + "%";
             yield return null;
         }
     }
