@@ -45,7 +45,7 @@ public class CartMove : MonoBehaviour
         // last one found.
         if (GameObject.FindGameObjectWithTag("food") != null)
         {
-            target = GameObject.FindWithTag("food").gameObject.transform;
+            target = GameObject.FindWithTag("food").transform;
         }
         Arrow.transform.LookAt(target);
     }
@@ -73,7 +73,7 @@ public class CartMove : MonoBehaviour
             
             ClickableObjects.instance.camera_move_enabled = true;
             GamePlay.instance.CartControls.SetActive(false);
-            gameObject.GetComponent<CartMove>().enabled = false;
+            enabled = false;
             GamePlay.instance.CartLeaveButton.SetActive(false);
             GamePlay.instance.cart.GetChild(7).gameObject.SetActive(true);
             // The shelf camera only moves for one second, then ClickableObjects takes over again.
@@ -94,8 +94,8 @@ public class CartMove : MonoBehaviour
             col.gameObject.GetComponent<BoxCollider>().enabled = false;
             GamePlay.instance.CartControls.SetActive(false);
 
-            GamePlay.instance.CartCam.transform.position = GamePlay.instance.levels.GetChild(GamePlay.instance.lvl).GetChild(4).transform.position;
-            GamePlay.instance.CartCam.transform.rotation = GamePlay.instance.levels.GetChild(GamePlay.instance.lvl).GetChild(4).transform.rotation;
+            GamePlay.instance.CartCam.transform.position = GamePlay.instance.levels.GetChild(GamePlay.instance.lvl).GetChild(4).position;
+            GamePlay.instance.CartCam.transform.rotation = GamePlay.instance.levels.GetChild(GamePlay.instance.lvl).GetChild(4).rotation;
 
             GamePlay.instance.CartLeaveButton.SetActive(false);
 
@@ -108,7 +108,7 @@ public class CartMove : MonoBehaviour
             // The pay panel opens two seconds later, after the cashier typing animation has
             // started.
             Invoke("PayBill", 2);
-            gameObject.GetComponent<CartMove>().enabled = false;
+            enabled = false;
         }
 
 

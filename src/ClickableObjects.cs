@@ -43,7 +43,7 @@ public class ClickableObjects : MonoBehaviour {
                 GamePlay.instance.ItemsPickUp();
                 GamePlay.instance.cart.GetChild(7).gameObject.SetActive(false);
                 hitObjName = hit.collider.name;
-                GamePlay.instance.cart.transform.GetChild(5).Find(hitObjName).gameObject.SetActive(true);
+                GamePlay.instance.cart.GetChild(5).Find(hitObjName).gameObject.SetActive(true);
                 // The item shows first under cart child 5, then after two seconds moves to child 6
                 // and cart control comes back.
                 Invoke("ItemOnAfterEffect",2);
@@ -59,13 +59,13 @@ public class ClickableObjects : MonoBehaviour {
         // once every item is held.
         if (camera_move_enabled && GamePlay.instance.HaveItems < GamePlay.instance.Number_Of_Items_in_Level[GamePlay.instance.lvl])
         {
-            transform.position = Vector3.Lerp(transform.position, GamePlay.instance.levels.GetChild(GamePlay.instance.lvl).GetChild(2).GetChild(GamePlay.instance.HaveItems).transform.position, speed * Time.deltaTime);
-            transform.rotation = Quaternion.Lerp(transform.rotation, GamePlay.instance.levels.GetChild(GamePlay.instance.lvl).GetChild(2).GetChild(GamePlay.instance.HaveItems).transform.rotation, speed * Time.deltaTime);
+            transform.position = Vector3.Lerp(transform.position, GamePlay.instance.levels.GetChild(GamePlay.instance.lvl).GetChild(2).GetChild(GamePlay.instance.HaveItems).position, speed * Time.deltaTime);
+            transform.rotation = Quaternion.Lerp(transform.rotation, GamePlay.instance.levels.GetChild(GamePlay.instance.lvl).GetChild(2).GetChild(GamePlay.instance.HaveItems).rotation, speed * Time.deltaTime);
         }
         if (Camera_Back)
         {
-            transform.position = Vector3.Lerp(transform.position, CameraIntialpostion.transform.position, speed * Time.deltaTime);
-            transform.rotation = Quaternion.Lerp(transform.rotation, CameraIntialpostion.transform.rotation, speed * Time.deltaTime);
+            transform.position = Vector3.Lerp(transform.position, CameraIntialpostion.position, speed * Time.deltaTime);
+            transform.rotation = Quaternion.Lerp(transform.rotation, CameraIntialpostion.rotation, speed * Time.deltaTime);
 
             // Called every frame while returning, so several calls queue up; the move ends about
             // three seconds after it started.
@@ -82,11 +82,11 @@ public class ClickableObjects : MonoBehaviour {
         GamePlay.instance.CartControls.SetActive(true);
         GamePlay.instance.CartLeaveButton.SetActive(true);
 
-        GamePlay.instance.cart.transform.GetChild(6).Find(hit.collider.name).gameObject.SetActive(true);
+        GamePlay.instance.cart.GetChild(6).Find(hit.collider.name).gameObject.SetActive(true);
         
-        GamePlay.instance.cart.transform.GetChild(5).Find(hitObjName).gameObject.SetActive(false);
+        GamePlay.instance.cart.GetChild(5).Find(hitObjName).gameObject.SetActive(false);
 
-        CartMove.instance.GetComponent<CartMove>().enabled = true;
+        CartMove.instance.enabled = true;
         CartMove.instance.moveValue = 0;
         
     }

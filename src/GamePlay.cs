@@ -172,7 +172,7 @@ public class GamePlay : MonoBehaviour
     {
         if (GameObject.FindGameObjectWithTag("Parking") != null)
         {
-            target = GameObject.FindWithTag("Parking").gameObject.transform;
+            target = GameObject.FindWithTag("Parking").transform;
         }
         Arrow.transform.LookAt(target);
         if (CartCam.activeInHierarchy)
@@ -199,12 +199,12 @@ public class GamePlay : MonoBehaviour
     {
         if (Player.GetComponent<playerConditioner>().CollInfo.name == "CART")
         {
-            CartMove.instance.GetComponent<CartMove>().enabled = true;
+            CartMove.instance.enabled = true;
             MiniMap.GetComponent<MapCanvasController>().playerTransform = cart;
             CartMove.instance.moveValue = 0;
             cart.gameObject.GetComponent<Rigidbody>().isKinematic = false;
-            CartCam.transform.position = cart.GetChild(1).transform.position;
-            CartCam.transform.rotation = cart.GetChild(1).transform.rotation;
+            CartCam.transform.position = cart.GetChild(1).position;
+            CartCam.transform.rotation = cart.GetChild(1).rotation;
             CartPickButton.SetActive(false);
             // With no items yet, Update is not enough here, so the first item's markers are turned
             // on directly.
@@ -236,8 +236,8 @@ public class GamePlay : MonoBehaviour
     public void CarLeave()
     {
         Player.transform.SetPositionAndRotation(
-            CarPlayerTransform.GetComponent<Transform>().position,
-            CarPlayerTransform.GetComponent<Transform>().rotation
+            CarPlayerTransform.transform.position,
+            CarPlayerTransform.transform.rotation
             );
         TLController.GetComponent<TimelineController>().Cutscene = Cutscene.CarOut;
         TLController.GetComponent<TimelineController>().Play();
@@ -307,7 +307,7 @@ public class GamePlay : MonoBehaviour
     /// </summary>
     public void NotEnoughCashOkButton()
     {
-        cart.transform.SetPositionAndRotation(
+        cart.SetPositionAndRotation(
             CartCashWalaSpawn.transform.position,
             CartCashWalaSpawn.transform.rotation
             );
