@@ -140,9 +140,9 @@ public class GamePlay : MonoBehaviour
 
         CashTxt.text = PlayerPrefs.GetInt("Cash").ToString();
 
-        DescriptionText.text = descriptions[lvl].ToString();
-        Tip_.text = Tips[lvl].ToString();
-        List.text = ListItems[lvl].ToString();
+        DescriptionText.text = descriptions[lvl];
+        Tip_.text = Tips[lvl];
+        List.text = ListItems[lvl];
 
         // Each level child is read in the order 0 spawn, 1 and 3 per-item objects, 2 camera
         // waypoints, 4 checkout camera pose.

@@ -77,7 +77,7 @@ public class loadLvls : MonoBehaviour
         LetsGobuttons.GetComponent<Button>().interactable = false;
         if (i <= 0)
         {
-            DescriptionText.text = descriptions[i].ToString();
+            DescriptionText.text = descriptions[i];
             LevelImages_.sprite = LevelImages[i];
         }
 
@@ -94,7 +94,7 @@ public class loadLvls : MonoBehaviour
         // The chosen level is saved even when it is locked, and GamePlay reads it when the Game
         // scene loads.
         PlayerPrefs.SetInt("Level", i);
-        DescriptionText.text = descriptions[i].ToString();
+        DescriptionText.text = descriptions[i];
         LevelImages_.sprite = LevelImages[i];
         LetsGobuttons.SetActive(true);
 
