@@ -53,7 +53,6 @@ namespace UnityEngine
             all.Add(this);
         }
 
-        public GameObject gameObject { get { return this; } }
         public bool activeInHierarchy { get { return self && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
         public void SetActive(bool value)
